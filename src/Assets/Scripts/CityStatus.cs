@@ -1,0 +1,5 @@
+public enum CityStatus {
+	Enemy,
+	Neutral,
+	Friend
+}

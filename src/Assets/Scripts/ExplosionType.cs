@@ -1,0 +1,5 @@
+public enum ExplosionType {
+	Circle, 
+	Mushroom, 
+	Circle_Ground
+}

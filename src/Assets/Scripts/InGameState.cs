@@ -1,0 +1,7 @@
+public enum InGameState {
+	Default,
+	ClearSky,
+	PowerUp,
+	Swarm,
+	PostPowerUp
+}

@@ -1,0 +1,12 @@
+public enum MenuState {
+	Off,
+	Main,
+	HowTo,
+	HighScore,
+	HighScorePrompt,
+	Options,
+	GameOver,
+	PowerUpChoice,
+	Credits,
+	SiteLock
+}

@@ -1,0 +1,12 @@
+public enum RewardType {
+	CloseCall,
+	Atmospheric,
+	Orbital,
+	HighOrbit,
+	Antipodal,
+	ClearSky,
+	Swarm,
+	SmallTarget,
+	Chase,
+	Penalty
+}

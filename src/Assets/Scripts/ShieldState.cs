@@ -1,0 +1,7 @@
+public enum ShieldState {
+	None,
+	Stable,
+	Recharging,
+	Discharging,
+	Discharged
+}

@@ -1,0 +1,3 @@
+public enum SpaceEntityState {
+	Alive, HitPlanet, HitCity, Outside
+}

@@ -1,0 +1,3 @@
+public enum SpawnMode {
+	None, Normal, Swarm, Both, SwarmAutoSwitch, Burst
+}
