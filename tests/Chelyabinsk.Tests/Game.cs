@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -32,15 +35,23 @@ public class Game : IDisposable {
 	public static string PrefsFile { get { return Environment.GetEnvironmentVariable("PLAYERPREFS_FILE"); } }
 
 	// The game's classes keep static state: put it back as a new program would have it.
+	static Dictionary<FieldInfo, object> _FirstValues;
+
 	static void ResetStatics() {
-		foreach (Type type in typeof(GameLogic).Assembly.GetTypes()) {
-			if (type.ContainsGenericParameters) { continue; }
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
-				if (!field.IsLiteral && !field.IsInitOnly) { field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null); }
+		if (_FirstValues == null) {
+			_FirstValues = new Dictionary<FieldInfo, object>();
+			foreach (Type type in typeof(GameLogic).Assembly.GetTypes()) {
+				if (type.ContainsGenericParameters) { continue; }
+				RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+					if (!field.IsLiteral && !field.IsInitOnly) { _FirstValues[field] = Copy(field.GetValue(null)); }
+				}
 			}
-			if (type.TypeInitializer != null) { type.TypeInitializer.Invoke(null, null); }
 		}
+		foreach (KeyValuePair<FieldInfo, object> first in _FirstValues) { first.Key.SetValue(null, Copy(first.Value)); }
 	}
+
+	static object Copy(object value) { return value is Array array ? array.Clone() : value; }
 
 	/// <summary>Runs the player's commands, one a line; returns what they printed.</summary>
 	public string Play(params string[] commands) {
@@ -53,6 +64,11 @@ public class Game : IDisposable {
 
 	public static T Find<T>(string name) where T : Component {
 		return GameObject.Find(name).GetComponent<T>();
+	}
+
+	/// <summary>The live components of a kind, in creation order.</summary>
+	public static T[] All<T>() where T : Component {
+		return PlayerLoop.Objects.Where(o => o.activeInHierarchy && o.GetComponent<T>() != null).Select(o => o.GetComponent<T>()).ToArray();
 	}
 
 	public static GameLogic Logic { get { return Find<GameLogic>("GameLogic"); } }
