@@ -1007,7 +1007,7 @@ public class GameLogic: MonoBehaviour {
 	
 	public static void NotifyPlanetHit(Vector3 where_hit, Vector2 direction, Vector3 origin, bool hit_by_rocket){
 		int who_hit = Singleton.FindCity(where_hit);
-		if(who_hit > 0 && !Singleton.MyCitiesConfig.Cities[who_hit].Destroyed){
+		if(who_hit >= 0 && !Singleton.MyCitiesConfig.Cities[who_hit].Destroyed){
 			DestroyCity(who_hit, where_hit, hit_by_rocket); // a city that has already been destroyed is not hit again
 			if(++Singleton.MyCitiesConfig.numDestroyed == Singleton.MyCitiesConfig.Cities.Length){
 				KongregateHandler.ReportAllCitiesDestroyed();

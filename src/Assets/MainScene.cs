@@ -34,7 +34,7 @@ public static class MainScene {
 		planet.MainCollision = Child("MainCollision", earth, 0, 0);
 		Circle(planet.MainCollision, PLANET_RADIUS, true);
 		planet.Atmosphere = Child("Atmosphere", earth, 0, 0);
-		Circle(planet.Atmosphere, 3.0f, true);
+		Circle(planet.Atmosphere, 3.2f, true);
 		planet.HeatRadius = 1.2f;
 
 		GameObject chelyabinsk = Inactive("Chelyabinsk");
@@ -139,14 +139,14 @@ public static class MainScene {
 		launcher.OutOfRockets = Sound("OutOfRockets", 0.3f);
 		launcher.NotReady = Sound("NotReady", 0.3f);
 
-		// ---- Asteroid generators, two levels around the planet, pointing at it ----
-		GameLogic.AsteroidGeneratorSet[] levels = new GameLogic.AsteroidGeneratorSet[2];
-		for (int level = 0; level < 2; level++) {
+		// ---- Asteroid generators, two levels around the planet, pointing at it; the first one straight above the city ----
+		float[][] angles = new float[][] { new float[] { 90, 20, 160 }, new float[] { 55, 125, 200, 270, 340 } };
+		GameLogic.AsteroidGeneratorSet[] levels = new GameLogic.AsteroidGeneratorSet[angles.Length];
+		for (int level = 0; level < levels.Length; level++) {
 			levels[level] = new GameLogic.AsteroidGeneratorSet();
-			levels[level].Members = new AsteroidGenerator[4];
-			for (int i = 0; i < 4; i++) {
-				float angle = (level == 0 ? 45 : 0) + 90 * i;
-				Vector3 where = Quaternion.AngleAxis(angle, Vector3.forward) * new Vector3(level == 0 ? 7.2f : 7.5f, 0, 0);
+			levels[level].Members = new AsteroidGenerator[angles[level].Length];
+			for (int i = 0; i < angles[level].Length; i++) {
+				Vector3 where = Quaternion.AngleAxis(angles[level][i], Vector3.forward) * new Vector3(7.5f, 0, 0);
 				GameObject go = Inactive("Generator " + (level + 1) + "-" + (i + 1));
 				go.transform.position = where;
 				go.transform.rotation = Quaternion.LookRotation(Vector3.forward, -where);
@@ -391,7 +391,7 @@ public static class MainScene {
 		go.AddComponent<AudioSource>();
 		Rocket rocket = go.AddComponent<Rocket>();
 		rocket.ActivatedBy = ActivationMode.LeftClick;
-		rocket.InitialVelocity = new Vector2(0, 3);
+		rocket.InitialVelocity = new Vector2(0, 2.5f);
 		rocket.Power = 3;
 		rocket.HeatResistance = 0.3f;
 		rocket.MIRV_FragmentArchetype = fragment;
@@ -417,7 +417,7 @@ public static class MainScene {
 	static GameObject AsteroidPrefab(string name, GameObject prefabs, float radius) {
 		GameObject go = Child(name, prefabs, 0, 0);
 		Sprite(go, Art(name, (int)(radius * 200), (int)(radius * 200)));
-		go.AddComponent<AudioSource>().clip = Sound("Alarm", 0.3f);
+		go.AddComponent<AudioSource>().clip = Sound("Alarm", 0.6f);
 		Asteroid asteroid = go.AddComponent<Asteroid>();
 		asteroid.DangerMarker = Child("DangerMarker", go, 0, 0);
 		Sprite(asteroid.DangerMarker, Art("DangerMarker", 40, 40)).enabled = false;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -62,8 +63,56 @@ public class Game : IDisposable {
 
 	public string Screen() { return Play("screen"); }
 
+	/// <summary>Clicks Start on the main menu.</summary>
+	public Game Start() {
+		Play("click 400 203");
+		return this;
+	}
+
+	/// <summary>Waits frame by frame until the condition holds; false if it never did.</summary>
+	public bool WaitFor(Func<bool> condition, int frames = 3600) {
+		for (int i = 0; i < frames; i++) {
+			if (condition()) { return true; }
+			Play("wait 1");
+		}
+		return condition();
+	}
+
+	public string FireAt(Vector3 world) { return Play("click " + At(world)); }
+
+	/// <summary>Fires at the asteroids on screen above the horizon, leading them, until one is shot down.</summary>
+	public bool ShootDown(int frames = 3600) {
+		int score = GameLogic.Score;
+		return Defend(() => GameLogic.Score != score, frames);
+	}
+
+	/// <summary>Fires at the asteroids on screen above the horizon, the dangerous first, until the condition holds.</summary>
+	public bool Defend(Func<bool> condition, int frames = 3600) {
+		return WaitFor(() => {
+			Asteroid target = All<Asteroid>().Where(a => a.OnScreen && a.transform.position.y > 1).OrderBy(a => a.DangerMarker.renderer.enabled ? 0 : 1).FirstOrDefault();
+			if (target != null && GameLogic.LauncherReady) {
+				float time = Vector3.Distance(target.transform.position, Chelyabinsk.transform.position) / 3f;
+				FireAt(target.transform.position + (Vector3)target.CurrentVelocity * time);
+			}
+			return condition();
+		}, frames);
+	}
+
+	public static City Chelyabinsk { get { return Find<City>("Chelyabinsk"); } }
+
+	public static string LastSound(string name) {
+		AudioClip clip = Find<AudioSource>(name).lastOneShot;
+		return clip == null ? null : clip.name;
+	}
+
 	public static T Find<T>(string name) where T : Component {
 		return GameObject.Find(name).GetComponent<T>();
+	}
+
+	/// <summary>Where a world point is in the player's screen pixels (origin top left).</summary>
+	public static string At(Vector3 world) {
+		Vector3 p = Camera.main.WorldToScreenPoint(world);
+		return string.Format(CultureInfo.InvariantCulture, "{0:F0} {1:F0}", p.x, UnityEngine.Screen.height - p.y);
 	}
 
 	/// <summary>The live components of a kind, in creation order.</summary>

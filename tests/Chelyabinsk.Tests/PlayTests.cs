@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -21,5 +22,87 @@ public class PlayTests {
 		foreach (string item in new[] { "texture ScoreText", "label '0'", "texture HighScoreText", "texture NextPowerUpText", "label '2500'", "texture RocketIcon" }) {
 			Assert.Contains(item, screen);
 		}
+	}
+}
+
+public class AimAndFireTests {
+	static int LoadedIcons(string screen) { return Regex.Matches(screen, "texture (RocketIcon|MIRVIcon) ").Count; }
+
+	[Fact]
+	public void ThePointerAimsTheReadyRocketTooLowIsRefusedAndAClickLaunchesIt() {
+		using Game game = new Game().Start();
+		game.Play("wait 300");
+		Assert.True(GameLogic.LauncherReady && TrajectoryMarker.isEnabled);
+		Rocket rocket = Game.All<Rocket>().Single();
+		Vector3 target = new Vector3(3, 5, 0);
+		string screen = game.Play("move " + Game.At(target), "screen");
+		Assert.True(Vector3.Angle(rocket.transform.up, target - rocket.transform.position) < 1);
+		Assert.Contains("cursor Cursor\n", screen);
+		Assert.Contains("Trajectory Line(Clone)", game.Play("look"));
+		Assert.Equal(3, Regex.Matches(screen, "texture (RocketIcon|MIRVIcon|RocketEmptyIcon) ").Count);
+
+		Vector3 low = new Vector3(0, -4, 0);
+		Assert.Contains("cursor CursorNoShot", game.Play("move " + Game.At(low), "screen"));
+		game.FireAt(low);
+		game.Play("wait 30");
+		Assert.Equal(MainScene.CITY_HEIGHT, rocket.transform.position.y);
+
+		int loaded = LoadedIcons(game.Screen());
+		game.FireAt(target);
+		Assert.Equal("Launch", Game.LastSound("Rocket(Clone)"));
+		Assert.Equal(loaded - 1, LoadedIcons(game.Screen()));
+		game.FireAt(target);
+		Assert.Equal(loaded == 1 ? "OutOfRockets" : "NotReady", Game.LastSound("Chelyabinsk"));
+		game.Play("wait 20");
+		Assert.True(rocket.transform.position.y > MainScene.CITY_HEIGHT + 1);
+
+		Assert.True(game.WaitFor(() => LoadedIcons(game.Screen()) == 2 && GameLogic.LauncherReady));
+		game.FireAt(target);
+		game.FireAt(target);
+		Assert.Equal("NotReady", Game.LastSound("Chelyabinsk"));
+	}
+
+	[Fact]
+	public void WithMoreWarheadsAMirvRocketSplitsOutsideTheAtmosphere() {
+		using Game game = new Game().Start();
+		Game.Find<RocketLauncher>("Chelyabinsk").MIRVRatio = 1;	// a silo of MIRV rockets only
+		Vector3 up = new Vector3(0, 4.5f, 0);
+		Assert.True(game.WaitFor(() => GameLogic.LauncherReady));
+		Rocket single = Game.All<Rocket>().Single();
+		Assert.Equal("MIRV Rocket(Clone)", single.name);
+		game.FireAt(up);
+		Assert.True(game.WaitFor(() => single.transform.position.y > 4, 120));
+		Assert.True(single != null);
+
+		Game.Logic.ReturnPowerUpChoice(PowerUpType.DoubleWarhead);
+		Game.Logic.ReturnPowerUpChoice(PowerUpType.TripleWarhead);
+		Assert.Equal(3, GameLogic.NumberOfWarheads);
+		Assert.True(game.WaitFor(() => GameLogic.LauncherReady));
+		Rocket mirv = Game.All<Rocket>().Single(r => r.name == "MIRV Rocket(Clone)" && r.transform.position.y == MainScene.CITY_HEIGHT);
+		game.FireAt(up);
+		Assert.True(game.WaitFor(() => mirv == null, 120));
+		Rocket[] warheads = Game.All<Rocket>().Where(r => r.name == "Warhead(Clone)").ToArray();
+		Assert.Equal(3, warheads.Length);
+		Assert.True(warheads.All(w => w.transform.position.magnitude > 3));
+		Assert.Equal(3, warheads.Select(w => w.CurrentVelocity.x).Distinct().Count());
+		Assert.Equal("Split", warheads[0].audio.lastOneShot.name);
+	}
+}
+
+public class AsteroidTests {
+	[Fact]
+	public void AsteroidsFallUnderGravityAndTheAlarmRisesWithEachNewDanger() {
+		using Game game = new Game().Start();
+		Assert.True(game.WaitFor(() => Asteroid.Count > 0));
+		Asteroid first = Game.All<Asteroid>()[0];
+		float speed = first.CurrentVelocity.magnitude;
+		game.Play("wait 60");
+		Assert.True(first.CurrentVelocity.magnitude > speed);
+
+		Assert.True(game.WaitFor(() => Game.All<Asteroid>().Any(a => a.DangerMarker.renderer.enabled)));
+		Asteroid danger = Game.All<Asteroid>().First(a => a.DangerMarker.renderer.enabled);
+		Assert.True(danger.audio.isPlaying);
+		Assert.True(game.Defend(() => Game.All<Asteroid>().Any(a => a.DangerMarker.renderer.enabled && a.audio.pitch > 1.05f)));
+		Assert.Contains(Game.All<Asteroid>(), a => a.name == "Splitting Asteroid(Clone)");
 	}
 }

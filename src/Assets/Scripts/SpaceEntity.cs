@@ -103,6 +103,7 @@ public class SpaceEntity : Entity
 					if (!_isDangerous) {
 						// Make this source a source of built up danger.
 						_isDangerous = true;
+						DangerSoundSource.pitch = DangerBuildUpTracker.AddSource();
 					}
 					DangerSoundSource.Play();
 					Alarm_timeClipEnd = Time.time + DangerSoundSource.clip.length + Alarm_ShotDelay;
