@@ -143,6 +143,7 @@ namespace UnityEngine {
 	// Holds its parameters; a clip given by the scene starts when its bool turns true (or at once, without one)
 	// and sends its end message when its length has passed.
 	public class Animator : Behaviour {
+		[Serializable]
 		class Clip {
 			public string Parameter;
 			public float Length;
@@ -151,15 +152,17 @@ namespace UnityEngine {
 			public bool Done;
 		}
 
+		[NonSerialized]
 		readonly Dictionary<string, bool> _Bools = new Dictionary<string, bool>();
-		readonly List<Clip> _Clips = new List<Clip>();
+		Clip[] _Clips = new Clip[0];
 
 		public void SetBool(string name, bool value) { _Bools[name] = value; }
 		public bool GetBool(string name) { return _Bools.TryGetValue(name, out bool v) && v; }
 
 		// For the scene: a clip of this length, played while the bool is true, that sends this message at its end.
 		public void AddClip(string parameter, float length, string endMessage) {
-			_Clips.Add(new Clip { Parameter = parameter, Length = length, EndMessage = endMessage });
+			Array.Resize(ref _Clips, _Clips.Length + 1);
+			_Clips[_Clips.Length - 1] = new Clip { Parameter = parameter, Length = length, EndMessage = endMessage };
 		}
 
 		internal void Tick() {

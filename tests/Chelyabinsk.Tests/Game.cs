@@ -83,16 +83,17 @@ public class Game : IDisposable {
 	/// <summary>Fires at the asteroids on screen above the horizon, leading them, until one is shot down.</summary>
 	public bool ShootDown(int frames = 3600) {
 		int score = GameLogic.Score;
-		return Defend(() => GameLogic.Score != score, frames);
+		return Defend(() => GameLogic.Score > score, frames);
 	}
 
 	/// <summary>Fires at the asteroids on screen above the horizon, the dangerous first, until the condition holds.</summary>
-	public bool Defend(Func<bool> condition, int frames = 3600) {
+	public bool Defend(Func<bool> condition, int frames = 3600, bool spareDangerous = false) {
 		return WaitFor(() => {
-			Asteroid target = All<Asteroid>().Where(a => a.OnScreen && a.transform.position.y > 1).OrderBy(a => a.DangerMarker.renderer.enabled ? 0 : 1).FirstOrDefault();
+			Asteroid target = All<Asteroid>().Where(a => a.OnScreen && a.transform.position.y > 1 && !(spareDangerous && a.DangerMarker.renderer.enabled)).OrderBy(a => a.DangerMarker.renderer.enabled ? 0 : 1).FirstOrDefault();
 			if (target != null && GameLogic.LauncherReady) {
-				float time = Vector3.Distance(target.transform.position, Chelyabinsk.transform.position) / 3f;
-				FireAt(target.transform.position + (Vector3)target.CurrentVelocity * time);
+				Vector3 city = Chelyabinsk.transform.position;
+				Vector3 lead = target.transform.position + (Vector3)target.CurrentVelocity * (Vector3.Distance(target.transform.position, city) / 3f);
+				FireAt(city + (lead - city).normalized * 2);
 			}
 			return condition();
 		}, frames);

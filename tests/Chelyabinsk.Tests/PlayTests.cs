@@ -102,7 +102,110 @@ public class AsteroidTests {
 		Assert.True(game.WaitFor(() => Game.All<Asteroid>().Any(a => a.DangerMarker.renderer.enabled)));
 		Asteroid danger = Game.All<Asteroid>().First(a => a.DangerMarker.renderer.enabled);
 		Assert.True(danger.audio.isPlaying);
-		Assert.True(game.Defend(() => Game.All<Asteroid>().Any(a => a.DangerMarker.renderer.enabled && a.audio.pitch > 1.05f)));
+		game.Play("type iddqd");	// the city stands, the dangers pile up
+		Assert.True(game.WaitFor(() => Game.All<Asteroid>().Any(a => a.DangerMarker.renderer.enabled && a.audio.pitch > 1.05f), 7200));
 		Assert.Contains(Game.All<Asteroid>(), a => a.name == "Splitting Asteroid(Clone)");
+	}
+}
+
+public class ShootDownTests {
+	[Fact]
+	public void ShootingDownScoresShowsANoticeBoomsARecycledExplosionAndSplitsSplittingAsteroids() {
+		using Game game = new Game().Start();
+		Assert.True(game.ShootDown());
+		Assert.True(GameLogic.Score > 0);
+		string screen = game.Screen();
+		Assert.Matches("label '(Close Call!|Atmo Hit|Orbital Hit|High Orbit Hit|Antipodal Hit)'", screen);
+		Assert.Matches("label '\\+[0-9]+'", screen);
+		ExplosionController boomed = Game.All<ExplosionController>().First(e => e.transform.position.x < 100);
+		Assert.True(game.WaitFor(() => boomed.transform.position.x == 1000, 60));
+
+		Assert.True(game.Defend(() => Game.All<Asteroid>().Any(a => a.name == "Fragment(Clone)")));
+	}
+}
+
+public class ImpactTests {
+	[Fact]
+	public void AnImpactCratersThePlanetDestroysTheCityHitAndShakesTheCamera() {
+		using Game game = new Game().Start();
+		CitiesConfig cities = Game.Find<CitiesConfig>("GameLogic");
+		SpriteRenderer planet = Game.Find<SpriteRenderer>("Earth");
+		Vector3 camera = Camera.main.transform.position;
+		Assert.True(game.WaitFor(() => cities.numDestroyed > 0));
+		CitiesConfig.CityEntry hit = cities.Cities.Single(c => c.Destroyed);
+		Assert.Contains("label '" + hit.Name + " destroyed'", game.Screen());
+		Assert.Equal(hit.Status == CityStatus.Friend ? -hit.PointValue : 0, GameLogic.Score);
+		Assert.Contains(planet.sprite.texture.GetPixels(), p => p.a == 0);
+		Assert.All(Game.Find<DestructiblePlanet>("Earth").MainTexture.GetPixels(), p => Assert.Equal(1, p.a));
+		Assert.True(game.WaitFor(() => Camera.main.transform.position != camera, 10));
+	}
+
+	[Fact]
+	public void AHitNearTheCoreStartsALavaBurstWithItsSeismicAlert() {
+		using Game game = new Game().Start();
+		SpriteRenderer alert = Game.Find<SpriteRenderer>("Seismic Alert");
+		Assert.True(Game.Find<DestructiblePlanet>("Earth").ImpactNotify(new Vector3(1, -1, 0), new Vector2(0, 1), Entity.IMPACT_RADIUS, new Vector3(5, -5, 0), false));
+		game.Play("wait 1");
+		Assert.True(alert.enabled);
+		Assert.Single(Game.All<AsteroidGenerator>(), g => g.name == "Lava Burst(Clone)");
+		Assert.Single(Game.All<PlayOnce>());
+		Assert.True(game.WaitFor(() => Game.All<PlayOnce>().Length == 0, 60));
+		Assert.True(game.WaitFor(() => Game.All<Asteroid>().Any(a => a.name == "Lava Rock(Clone)" && a.isPenalty), 300));
+		Assert.True(game.WaitFor(() => !alert.enabled && Game.All<AsteroidGenerator>().All(g => g.name != "Lava Burst(Clone)"), 1200));
+	}
+
+	[Fact]
+	public void TheFirstCityOfTheListCanBeHitAndARocketHitOnAnEnemyScores() {
+		using Game game = new Game().Start();
+		CitiesConfig cities = Game.Find<CitiesConfig>("GameLogic");
+		Vector3 farSide = Quaternion.AngleAxis(cities.Cities[0].Longitude - CitiesConfig.CHELYABINSK_LONGITUDE, -Vector3.forward) * new Vector3(0, 2, 0);
+		GameLogic.NotifyPlanetHit(farSide, Vector2.zero, Vector3.zero, true);
+		Assert.True(cities.Cities[0].Destroyed);
+		Assert.Equal(cities.Cities[0].PointValue, GameLogic.Score);
+		Assert.Contains("label '" + cities.Cities[0].Name + " destroyed'", game.Play("wait 1", "screen"));
+	}
+}
+
+public class GameOverTests {
+	static bool Over() { return GameLogic.State == GameState.GameOver && GameLogic.CityExplosionDone; }
+
+	[Fact]
+	public void AHitOnChelyabinskEndsTheGameAndATopTenScoreIsNamedSavedAndShown() {
+		string prefs = System.IO.Path.GetTempFileName();
+		using (Game game = new Game(prefs: prefs).Start()) {
+			Assert.True(game.Defend(() => GameLogic.State == GameState.GameOver, spareDangerous: true));
+			int score = GameLogic.Score;
+			Assert.True(score > 0);
+			Assert.False(GameLogic.CityExplosionDone);
+			Assert.True(game.WaitFor(Over, 120));
+			Assert.False(Game.Chelyabinsk.renderer.enabled);
+			string screen = game.Play("wait 1", "screen");
+			Assert.Contains("label 'Chelyabinsk destroyed'", screen);
+			Assert.Contains("texture EnterNameTitle", screen);
+
+			game.Play("type ab!", "key backspace", "type Zoe2020xyz");
+			Assert.Equal("Deny", Game.LastSound("GameLogic"));
+			Assert.Contains("label 'aZoe2020'", game.Screen());
+			screen = game.Play("key return", "screen");
+			Assert.Contains("label 'aZoe2020'", screen);
+			Assert.Contains("label '" + score + "'", screen);
+			Assert.Contains("label 'Try Again'", screen);
+			Assert.Contains("aZoe2020", System.IO.File.ReadAllText(prefs));
+
+			game.Play("click 480 520");
+			Assert.Equal(GameState.InGame, GameLogic.State);
+			Assert.Equal(0, GameLogic.Score);
+			Assert.True(game.WaitFor(Over));
+			Assert.True(GameLogic.Score <= 0);
+			screen = game.Play("wait 1", "screen");
+			Assert.Contains("texture GameOverTitle", screen);
+			Assert.Contains("texture MainMenuButton", screen);
+			game.Play("click 400 330");
+			Assert.Equal(GameState.MainMenu, GameLogic.State);
+		}
+		using (Game again = new Game(prefs: prefs)) {
+			Assert.Equal(new HighScore().GetScore(0), GameLogic.HighScore);
+			Assert.True(GameLogic.HighScore > 0);
+		}
 	}
 }
