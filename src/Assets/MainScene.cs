@@ -317,9 +317,9 @@ public static class MainScene {
 
 		AmbientSound ambient = logicObject.AddComponent<AmbientSound>();
 		ambient.Levels = new AmbientSound.AudioLevels[] {
-			Layer("AmbientPeace", logicObject, 0, 60, true, false),
-			Layer("AmbientStruggle", logicObject, 0, 60, false, true),
-			Layer("AmbientDrums", logicObject, 4, 30, false, true),
+			Layer("AmbientPeace", logicObject, 1, 60, 0, 0),
+			Layer("AmbientStruggle", logicObject, 0, 0, 0, 60),
+			Layer("AmbientDrums", logicObject, 0, 0, 5, 30),
 		};
 		logicObject.AddComponent<AudioSource>();
 
@@ -453,13 +453,14 @@ public static class MainScene {
 		return new CitiesConfig.CityEntry { Name = name, Status = status, PointValue = points, Longitude = longitude };
 	}
 
-	static AmbientSound.AudioLevels Layer(string name, GameObject owner, float delay, float duration, bool peaceful, bool struggle) {
+	// A layer plays in peace when it has a duration there, in struggle when it has one there.
+	static AmbientSound.AudioLevels Layer(string name, GameObject owner, float delay, float duration, float struggleDelay, float struggleDuration) {
 		AudioSource source = Child(name, owner, 0, 0).AddComponent<AudioSource>();
 		source.clip = Sound(name, 30);
 		source.loop = true;
 		return new AmbientSound.AudioLevels {
-			Source = source, MaxVolume = 0.8f, Delay = delay, Duration = duration, StruggleDelay = delay, StruggleDuration = duration,
-			FadeInTime = 2, FadeOutTime = 1, ActiveWhenPeaceful = peaceful, ActiveOnStruggle = struggle,
+			Source = source, MaxVolume = 0.8f, Delay = delay, Duration = duration, StruggleDelay = struggleDelay, StruggleDuration = struggleDuration,
+			FadeInTime = 2, FadeOutTime = 1, ActiveWhenPeaceful = duration > 0, ActiveOnStruggle = struggleDuration > 0,
 		};
 	}
 }
