@@ -86,12 +86,13 @@ public class Game : IDisposable {
 		return Defend(() => GameLogic.Score > score, frames);
 	}
 
-	/// <summary>Fires at the asteroids on screen above the horizon, the dangerous first, until the condition holds.</summary>
+	/// <summary>Fires at the asteroids on screen in reach, swarm pieces and the dangerous first, until the condition holds.</summary>
 	public bool Defend(Func<bool> condition, int frames = 3600, bool spareDangerous = false) {
+		Vector3 city = Chelyabinsk.transform.position;
 		return WaitFor(() => {
-			Asteroid target = All<Asteroid>().Where(a => a.OnScreen && a.transform.position.y > 1 && !(spareDangerous && a.DangerMarker.renderer.enabled)).OrderBy(a => a.DangerMarker.renderer.enabled ? 0 : 1).FirstOrDefault();
+			Asteroid target = All<Asteroid>().Where(a => a.OnScreen && Vector3.Angle(city, a.transform.position - city) < 100 && !(spareDangerous && a.DangerMarker.renderer.enabled))
+				.OrderBy(a => a.isSwarm ? 0 : a.DangerMarker.renderer.enabled ? 1 : 2).FirstOrDefault();
 			if (target != null && GameLogic.LauncherReady) {
-				Vector3 city = Chelyabinsk.transform.position;
 				Vector3 lead = target.transform.position + (Vector3)target.CurrentVelocity * (Vector3.Distance(target.transform.position, city) / 3f);
 				FireAt(city + (lead - city).normalized * 2);
 			}
