@@ -29,9 +29,18 @@ public class Game : IDisposable {
 	public static void Restart(string prefs = null) {
 		PlayerLoop.Clear();
 		ResetStatics();
-		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefs ?? Path.GetTempFileName());
+		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefs ?? NewPrefsFile());
 		UnityEngine.Random.seed = 7;
 	}
+
+	static readonly string PrefsFolder = Directory.CreateTempSubdirectory("chelyabinsk-tests").FullName;
+
+	static Game() {
+		AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(PrefsFolder, true);
+	}
+
+	/// <summary>A prefs file of its own, gone when the tests end.</summary>
+	public static string NewPrefsFile() { return Path.Combine(PrefsFolder, Guid.NewGuid() + ".prefs"); }
 
 	public static string PrefsFile { get { return Environment.GetEnvironmentVariable("PLAYERPREFS_FILE"); } }
 

@@ -56,7 +56,7 @@ public class MenuTests {
 
 	[Fact]
 	public void OptionsSetTheSoundAndTheDangerAndANewStartReadsThemBack() {
-		string prefs = System.IO.Path.GetTempFileName();
+		string prefs = Game.NewPrefsFile();
 		using (Game game = new Game(prefs: prefs)) {
 			Assert.Contains("texture SoundMeter", game.Play("click 400 383", "screen"));
 			game.Play("click 440 210");

@@ -171,7 +171,7 @@ public class GameOverTests {
 
 	[Fact]
 	public void AHitOnChelyabinskEndsTheGameAndATopTenScoreIsNamedSavedAndShown() {
-		string prefs = System.IO.Path.GetTempFileName();
+		string prefs = Game.NewPrefsFile();
 		using (Game game = new Game(prefs: prefs).Start()) {
 			Assert.True(game.Defend(() => GameLogic.State == GameState.GameOver, spareDangerous: true));
 			int score = GameLogic.Score;
