@@ -124,6 +124,29 @@ public class ShootDownTests {
 	}
 }
 
+public class ScoringTests {
+	[Theory]
+	[InlineData(0.3f, 2.9f, "Close Call!", 50)]
+	[InlineData(2.6f, 1.4f, "Atmo Hit", 100)]
+	[InlineData(0, 4, "Orbital Hit", 200)]
+	[InlineData(5.5f, 0, "High Orbit Hit", 300)]
+	[InlineData(0, -4, "Antipodal Hit", 500)]
+	public void AKillScoresByTheZoneItIsIn(float x, float y, string notice, int points) {
+		using Game game = new Game().Start();
+		Vector3 city = Game.Chelyabinsk.transform.position;
+		Assert.True(game.WaitFor(() => GameLogic.LauncherReady && Game.All<Asteroid>().Any(a => a.OnScreen)));
+		Rocket rocket = Game.All<Rocket>().Single(r => r.transform.position == city);
+		game.FireAt(new Vector3(0, 4.5f, 0));
+		game.Play("wait 20");
+		Asteroid asteroid = Game.All<Asteroid>().First(a => a.OnScreen);
+		rocket.transform.position = asteroid.transform.position = new Vector3(x, y, 0);
+		string screen = game.Play("wait 1", "screen");
+		Assert.True(asteroid == null && rocket == null);
+		Assert.Contains("label '" + notice + "'", screen);
+		Assert.Contains("label '+" + points + "'", screen);
+	}
+}
+
 public class ImpactTests {
 	[Fact]
 	public void AnImpactCratersThePlanetDestroysTheCityHitAndShakesTheCamera() {
