@@ -178,7 +178,7 @@ public class ImpactTests {
 	}
 
 	[Fact]
-	public void TheFirstCityOfTheListCanBeHitAndARocketHitOnAnEnemyScores() {
+	public void TheFirstCityOfTheListCanBeHitARocketHitOnAnEnemyScoresAndAMissHitsNoCity() {
 		using Game game = new Game().Start();
 		CitiesConfig cities = Game.Find<CitiesConfig>("GameLogic");
 		Vector3 farSide = Quaternion.AngleAxis(cities.Cities[0].Longitude - CitiesConfig.CHELYABINSK_LONGITUDE, -Vector3.forward) * new Vector3(0, 2, 0);
@@ -186,6 +186,12 @@ public class ImpactTests {
 		Assert.True(cities.Cities[0].Destroyed);
 		Assert.Equal(cities.Cities[0].PointValue, GameLogic.Score);
 		Assert.Contains("label '" + cities.Cities[0].Name + " destroyed'", game.Play("wait 1", "screen"));
+
+		Vector3 betweenCities = Quaternion.AngleAxis(90, -Vector3.forward) * new Vector3(0, 2, 0);
+		GameLogic.NotifyPlanetHit(betweenCities, Vector2.zero, Vector3.zero, true);
+		GameLogic.NotifyPlanetHit(new Vector3(1, 1, 0), Vector2.zero, Vector3.zero, true);
+		Assert.Equal(1, cities.Cities.Count(c => c.Destroyed));
+		Assert.Equal(GameState.InGame, GameLogic.State);
 	}
 }
 
