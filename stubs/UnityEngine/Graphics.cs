@@ -9,7 +9,6 @@ namespace UnityEngine {
 
 	public class SpriteRenderer : Renderer {
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -19,7 +18,7 @@ namespace UnityEngine {
 		public virtual int height { get; protected set; }
 	}
 
-	public enum TextureFormat { ARGB32, RGBA32 }
+	public enum TextureFormat { ARGB32 }
 
 	public class Texture2D : Texture {
 		Color[] _Pixels;
@@ -51,7 +50,6 @@ namespace UnityEngine {
 		}
 
 		public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
 		public void Apply() { }
 
 		void Check(int x, int y, int w, int h) {
@@ -64,11 +62,9 @@ namespace UnityEngine {
 	public class Sprite : Object {
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) {
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture.name };
+			return new Sprite { texture = texture, rect = rect, name = texture.name };
 		}
 	}
 
@@ -91,7 +87,6 @@ namespace UnityEngine {
 
 	// Orthographic only.
 	public class Camera : Behaviour {
-		public bool orthographic = true;
 		public float orthographicSize = 5;
 		public Color backgroundColor;
 		Rect? _PixelRect;
@@ -126,7 +121,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum CursorMode { Auto, ForceSoftware }
+	public enum CursorMode { Auto }
 
 	public static class Cursor {
 		// The stand-in's record: the texture last set.

@@ -3,19 +3,14 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, Repaint, Layout, Used }
+	public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, Repaint, Used }
 
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+	public enum ScaleMode { StretchToFill, ScaleToFit }
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft, UpperCenter }
 
-	// Unity's numbers: letters are their lower-case character codes.
-	public enum KeyCode {
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, KeypadEnter = 271
-	}
+	// Unity's numbers: digits and letters are their (lower-case) character codes.
+	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, P = 112, Delete = 127, KeypadEnter = 271 }
 
 	public class Event {
 		public static Event current { get; internal set; }
@@ -32,8 +27,6 @@ namespace UnityEngine {
 	public class GUIContent {
 		public string text = "";
 
-		public GUIContent() { }
-		public GUIContent(string text) { this.text = text; }
 	}
 
 	[Serializable]

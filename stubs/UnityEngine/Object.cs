@@ -44,8 +44,6 @@ namespace UnityEngine {
 		internal bool active = true;
 		readonly Transform _Transform;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) {
 			this.name = name;
 			_Transform = new Transform();
@@ -127,8 +125,6 @@ namespace UnityEngine {
 		public Camera camera { get { return gameObject.camera; } }
 
 		public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
-		public T GetComponentInChildren<T>() where T : Component { return gameObject.GetComponentInChildren<T>(); }
-		public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component {
@@ -171,9 +167,6 @@ namespace UnityEngine {
 				rotation = rot;
 			}
 		}
-
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 
 		public Vector3 localPosition { get { return _LocalPosition; } set { _LocalPosition = value; } }
 		public Quaternion localRotation { get { return _LocalRotation; } set { _LocalRotation = value; } }

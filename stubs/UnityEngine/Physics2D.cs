@@ -27,14 +27,13 @@ namespace UnityEngine {
 
 	public class CircleCollider2D : Collider2D {
 		public float radius = 0.5f;
-		public Vector2 center;
 
 		internal float worldRadius {
 			get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); }
 		}
 
 		public override Bounds bounds {
-			get { float d = worldRadius * 2; return new Bounds(WorldCenter(center), new Vector3(d, d, float.PositiveInfinity)); }
+			get { float d = worldRadius * 2; return new Bounds(WorldCenter(Vector2.zero), new Vector3(d, d, float.PositiveInfinity)); }
 		}
 	}
 
@@ -51,9 +50,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Rigidbody2D : Component {
-		public bool isKinematic;
-	}
+	public class Rigidbody2D : Component { }
 
 	public class Collision2D {
 		internal Collision2D(Collider2D other) { collider = other; }

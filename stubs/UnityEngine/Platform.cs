@@ -69,7 +69,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, WindowsWebPlayer, WindowsEditor, LinuxPlayer }
+	public enum RuntimePlatform { LinuxPlayer, OSXWebPlayer, WindowsWebPlayer }
 
 	// The page around a web player: each call prints one line.
 	public static class Application {

@@ -89,7 +89,7 @@ public class Game : IDisposable {
 
 	public string FireAt(Vector3 world) { return Play("click " + At(world)); }
 
-	/// <summary>Fires at the asteroids on screen above the horizon, leading them, until one is shot down.</summary>
+	/// <summary>Fires at the asteroids in reach, leading them, until one is shot down.</summary>
 	public bool ShootDown(int frames = 3600) {
 		int score = GameLogic.Score;
 		return Defend(() => GameLogic.Score > score, frames);

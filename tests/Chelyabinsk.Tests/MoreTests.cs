@@ -110,7 +110,7 @@ public class SoundAndSceneryTests {
 		float[] heights = new float[20];
 		for (int i = 0; i < angles.Length; i++) {
 			game.Play("wait 5");
-			angles[i] = satellite.transform.rotation.eulerAngles.z;
+			angles[i] = Vector3.Angle(Vector3.right, satellite.transform.right);
 			heights[i] = sign.position.y;
 		}
 		Assert.True(angles.Max() - angles.Min() > 10);
