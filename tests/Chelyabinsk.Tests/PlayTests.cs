@@ -135,7 +135,7 @@ public class ScoringTests {
 		using Game game = new Game().Start();
 		Vector3 city = Game.Chelyabinsk.transform.position;
 		Assert.True(game.WaitFor(() => GameLogic.LauncherReady && Game.All<Asteroid>().Any(a => a.OnScreen)));
-		Rocket rocket = Game.All<Rocket>().Single(r => r.transform.position == city);
+		Rocket rocket = Game.All<Rocket>().Single(r => Vector3.Distance(r.transform.position, city) == 0);
 		game.FireAt(new Vector3(0, 4.5f, 0));
 		game.Play("wait 20");
 		Asteroid asteroid = Game.All<Asteroid>().First(a => a.OnScreen);
@@ -160,7 +160,7 @@ public class ImpactTests {
 		Assert.Equal(hit.Status == CityStatus.Friend ? -hit.PointValue : 0, GameLogic.Score);
 		Assert.Contains(planet.sprite.texture.GetPixels(), p => p.a == 0);
 		Assert.All(Game.Find<DestructiblePlanet>("Earth").MainTexture.GetPixels(), p => Assert.Equal(1, p.a));
-		Assert.True(game.WaitFor(() => Camera.main.transform.position != camera, 10));
+		Assert.True(game.WaitFor(() => Vector3.Distance(Camera.main.transform.position, camera) > 0, 10));
 	}
 
 	[Fact]
