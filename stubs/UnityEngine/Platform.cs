@@ -78,7 +78,7 @@ namespace UnityEngine {
 		public static void OpenURL(string url) { Console.WriteLine("page: open " + url); }
 
 		public static void ExternalCall(string functionName, params object[] args) {
-			Console.WriteLine("page: call " + functionName + "(" + string.Join(", ", Array.ConvertAll(args, a => a is string s ? "'" + s + "'" : Convert.ToString(a, CultureInfo.InvariantCulture))) + ")");
+			Console.WriteLine("page: call " + functionName + "(" + string.Join(", ", Array.ConvertAll(args, a => a is string s ? "'" + s + "'" : a is bool b ? (b ? "true" : "false") : Convert.ToString(a, CultureInfo.InvariantCulture))) + ")");
 		}
 
 		public static void ExternalEval(string script) { Console.WriteLine("page: eval " + script); }
