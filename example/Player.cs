@@ -85,7 +85,7 @@ public class Player {
 		return true;
 	}
 
-	public void Frames(int count) {
+	void Frames(int count) {
 		for (int i = 0; i < count; i++) { PlayerLoop.Frame(FRAME); }
 	}
 

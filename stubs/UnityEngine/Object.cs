@@ -219,15 +219,14 @@ namespace UnityEngine {
 		}
 
 		// An exception in a message is logged and the frame goes on, as in Unity.
-		public static bool Send(MonoBehaviour target, string name, object value) {
+		public static void Send(MonoBehaviour target, string name, object value) {
 			MethodInfo m = Find(target.GetType(), name, value != null);
-			if (m == null) { return false; }
+			if (m == null) { return; }
 			try {
 				m.Invoke(target, m.GetParameters().Length == 0 ? null : new object[] { value });
 			} catch (TargetInvocationException e) {
 				Debug.LogException(e.InnerException);
 			}
-			return true;
 		}
 	}
 

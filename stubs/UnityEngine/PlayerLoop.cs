@@ -20,7 +20,7 @@ namespace UnityEngine {
 		public static IReadOnlyList<GameObject> Objects { get { return objects; } }
 
 		// Pointer position in GUI pixels (origin top left).
-		public static Vector2 Pointer { get; private set; }
+		static Vector2 Pointer;
 
 		public static void Frame(float seconds) {
 			Time.deltaTime = seconds * Time.timeScale;
