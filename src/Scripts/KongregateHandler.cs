@@ -123,7 +123,7 @@ public class KongregateHandler : MonoBehaviour {
         _Score.UpToDate = false;
       }
     }
-    else if(new_score > _Score.Default) {
+    else if(!is_danger_low && !is_danger_max && new_score > _Score.Default) {
       _Score.Default = new_score;
       if(_KongregateEnabled) {
         Application.ExternalCall("kongregate.stats.submit", "ScoreDefault", _Score.Default);
@@ -162,7 +162,7 @@ public class KongregateHandler : MonoBehaviour {
         _ComboLength.UpToDate = false;
       }
     }
-    else if(new_length > _ComboLength.Default) {
+    else if(!is_danger_low && !is_danger_max && new_length > _ComboLength.Default) {
       _ComboLength.Default = new_length;
       if(_KongregateEnabled) {
         Application.ExternalCall("kongregate.stats.submit", "ComboLengthDefault", _ComboLength.Default);
@@ -202,7 +202,7 @@ public class KongregateHandler : MonoBehaviour {
         _SurvivalTime.UpToDate = false;
       }
     }
-    else if(int_time > _SurvivalTime.Default) {
+    else if(!is_danger_low && !is_danger_max && int_time > _SurvivalTime.Default) {
       _SurvivalTime.Default = int_time;
       if(_KongregateEnabled) {
         Application.ExternalCall("kongregate.stats.submit", "SurvivalTimeDefault", _SurvivalTime.Default);

@@ -71,6 +71,18 @@ public class PageTests {
 		Assert.Contains(SUBMIT + "'CitiesDestroyed', 1)", sent);
 		Assert.True(game.WaitFor(() => cities.numDestroyed == 2));
 		Assert.Contains(SUBMIT + "'CitiesDestroyed', 2)", game.Output.ToString());
+
+		int from = game.Output.GetStringBuilder().Length;
+		KongregateHandler.ReportScore(30000, true, false);
+		KongregateHandler.ReportScore(20000, true, false);
+		KongregateHandler.ReportComboLength(50, false, true);
+		KongregateHandler.ReportComboLength(40, false, true);
+		KongregateHandler.ReportSurvivalTime(3000, true, false);
+		KongregateHandler.ReportSurvivalTime(2000, true, false);
+		sent = game.Output.ToString().Substring(from);
+		Assert.Contains(SUBMIT + "'ScoreLowDanger', 30000)", sent);
+		Assert.Contains(SUBMIT + "'ComboLengthMaxDanger', 50)", sent);
+		Assert.DoesNotContain("Default'", sent);
 	}
 
 	const string SITE_LOCK = "page: eval if (document.domain != 'northwind-studio.example' && document.domain !='kongregate.com') {document.location='http://northwind-studio.example/?lang=en';}";
