@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -62,10 +63,17 @@ public class RulesTests {
 	}
 
 	[Fact]
-	public void AnEmptyBonusListOffersNothing() {
+	public void NothingIsOfferedFromAnEmptyListOrAtZeroProbability() {
 		BonusData bonuses = new BonusData { BonusList = new BonusData.BonusDataField[0] };
 		bonuses.Init();
 		Assert.Equal(new[] { PowerUpType.None }, bonuses.PickMultiple(3));
+
+		bonuses = new BonusData { BonusList = new[] { Field(PowerUpType.Shield, PowerUpType.None), Field(PowerUpType.DoubleWarhead, PowerUpType.None) } };
+		bonuses.BonusList[1].Probability = 0;
+		bonuses.Init();
+		Task<PowerUpType[]> pick = Task.Run(() => bonuses.PickMultiple(3));
+		Assert.True(pick.Wait(5000));
+		Assert.Equal(new[] { PowerUpType.Shield }, pick.Result);
 	}
 
 	[Fact]

@@ -178,7 +178,7 @@ public class BonusData
 		i = 0;
 		while (i < this.BonusListLength)
 		{
-			if (this.BonusList[i].isAvailable())
+			if (this.BonusList[i].isAvailable() && this.BonusList[i].Probability > 0f)
 			{
 				weights[availableCount] = this.BonusList[i].Probability;
 				totalWeight += weights[availableCount];
