@@ -34,6 +34,7 @@ public class AimAndFireTests {
 		game.Play("wait 300");
 		Assert.True(GameLogic.LauncherReady && TrajectoryMarker.isEnabled);
 		Rocket rocket = Game.All<Rocket>().Single();
+		Assert.True(rocket.FireObject.GetComponent<Animator>().GetBool("Enabled"));
 		Vector3 target = new Vector3(3, 5, 0);
 		string screen = game.Play("move " + Game.At(target), "screen");
 		Assert.True(Vector3.Angle(rocket.transform.up, target - rocket.transform.position) < 1);

@@ -5,7 +5,7 @@ public class ToggleableAnimation : MonoBehaviour {
 	Animator anim;
 
 	// Use this for initialization
-	void Start () {
+	void Awake () {
 		anim = GetComponent<Animator>();
 	}
 	
