@@ -7,8 +7,9 @@ public class Satellite : SpaceEntity
 	public bool isEnabled { get { return Enabled; } }
 	bool _isMarkedForDisable = false;
 
-	void Start()
+	protected override void Start()
 	{
+		base.Start();
 		MyTrueCollider = gameObject.GetComponentInChildren<CollisionNotifier>().collider2D;
 		Enabled = true;
 	}

@@ -42,7 +42,7 @@ public class SpaceEntity : Entity
 	#endregion
 
 	#region Initialization
-	void Start()
+	protected virtual void Start()
 	{
 		_Origin = transform.position;
 		Velocity = InitialVelocity;
