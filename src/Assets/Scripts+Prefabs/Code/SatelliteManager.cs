@@ -94,7 +94,7 @@ public class SatelliteManager {
 		while (Sats[i].isEnabled){
 			i++;
 		}
-		if (i==0){		// We want to resume the orbit with an even angle, not with the current one. So, we have to reset positions and velocities of all to fix its phase.
+		if (numSatellites==0){		// We want to resume the orbit with an even angle, not with the current one. So, we have to reset positions and velocities of all to fix its phase.
 			for (i=0; i<Sats.Length; i++){
 				ResetPositionAndVelocity (Sats[i], i);
 			}
