@@ -42,7 +42,7 @@ public class AmbientSound : MonoBehaviour {
 			else if ((Time.time-_LastStateChange)<Levels[i].Delay+Levels[i].Duration){
 				//Will be ON (start ON)
 				_LevelStates[i]= AudioSourceState.On;
-				Levels[i].Source.volume = 0;
+				Levels[i].Source.volume = Levels[i].MaxVolume;
 				Levels[i].Source.Play();
 			}
 			else {
