@@ -1751,12 +1751,12 @@ public class MenuSystem : MonoBehaviour {
 					
 					if (audio != null) { audio.PlayOneShot(Sounds.Ack); }
 				} else if (_NameString.Length < EnterName.MaxNameLength) {
-					string second_attempt = Event.current.character.ToString();
+					string typed_character = Event.current.character.ToString();
 					
-					if (char.IsLetter(second_attempt, 0) ||
-					    char.IsDigit(second_attempt, 0)) {	// We probably should filter more
+					if (char.IsLetter(typed_character, 0) ||
+					    char.IsDigit(typed_character, 0)) {	// We probably should filter more
 					
-						_NameString += second_attempt;
+						_NameString += typed_character;
 						
 						if (audio != null) { audio.PlayOneShot(Sounds.Ack); }
 					}

@@ -17,7 +17,7 @@ public class DestructiblePlanet : MonoBehaviour
 	private float			HighOrbitRadius_sq;
 	private float			MyHeatRadius_sq;
 	
-	public float			RadiusSqared
+	public float			RadiusSquared
 	{
 		get
 		{

@@ -626,7 +626,7 @@ public class GameLogic: MonoBehaviour {
 	// ---- STATIC FUNCTIONS FOR INTER-OBJECT COMMUNICATION ---------------
 	
 	// Should be temporary, something better is required
-	public static int RegisterGenerator(RocketLauncher new_launcher){
+	public static int RegisterLauncher(RocketLauncher new_launcher){
 		if(new_launcher.RocketArchetype != null){
 			if(MyLauncher == null){ // because both are best on prefabs
 				MyLauncher = new_launcher;
@@ -1112,7 +1112,7 @@ public class GameLogic: MonoBehaviour {
 	// Find what city the given point belongs to. This is helpful to find whether or not the planet was hit, and if it was, which city was it, then return the correct value so it can be destroyed. -1 is returned if the point matches no city (ie: it didn't hit them)
 	private int FindCity(Vector3 position){
 		if(MyCitiesConfig == null ) return -1;
-		if(position.x * position.x + position.y * position.y < MyEarth.RadiusSqared * 0.9f ) return -1; // It has to hit the earth's core to qualify a city's hit
+		if(position.x * position.x + position.y * position.y < MyEarth.RadiusSquared * 0.9f ) return -1; // It has to hit the earth's core to qualify a city's hit
 		float value = Vector3.Angle(MyCity.transform.position, position);
 		
 		Vector3 temp_pos = MyCity.transform.position;

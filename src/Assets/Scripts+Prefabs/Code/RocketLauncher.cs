@@ -157,7 +157,7 @@ public class RocketLauncher : MonoBehaviour {
 		CurrentRockets = 0;
 		MyCooldown = CooldownSetup.Normal;
 		CurrentCooldownIndex = 0;
-		my_number = GameLogic.RegisterGenerator(this);
+		my_number = GameLogic.RegisterLauncher(this);
 	}
 
 	/// <summary>
