@@ -30,7 +30,7 @@ public class Asteroid : SpaceEntity {
 	private AsteroidGenerator	MyGenerator = null;
 	private int					MyIndex;
 	
-	private SpaceEntityState	_prevSpaceEntityPredictionResult = 0;
+	private SpaceEntityState	_prevSpaceEntityPredictionResult = SpaceEntityState.Alive;
 	
 	protected override void Awake ()
 	{

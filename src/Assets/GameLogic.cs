@@ -442,7 +442,7 @@ public class GameLogic: MonoBehaviour {
 			if(next_CityExplosion >= NUM_CITY_EXPLOSIONS){
 				next_CityExplosion = -1;
 				MyCity.renderer.enabled = false;
-				Singleton.MyHUD.NotifyEvent("Chelyabinsk " + Singleton.MyCitiesConfig.Destroyed.Forms[0], 0, MyCity.transform.position + new Vector3(AMBIENT_FADE_OUT_URGENT_TIME, 0.075f, 0f));
+				Singleton.MyHUD.NotifyEvent(CitiesConfig.CHELYABINSK_NAME + " " + Singleton.MyCitiesConfig.Destroyed.Forms[CitiesConfig.CHELYABINSK_GRAMMAR_FORM], 0, MyCity.transform.position + new Vector3(0.75f, 0.075f, 0f));
 			}
 		}
 		
@@ -1075,11 +1075,11 @@ public class GameLogic: MonoBehaviour {
 		int c2 = UnityEngine.Random.Range(0, Singleton.MyCitiesConfig.Cities.Length);
 				
 		if(!Singleton.MyCitiesConfig.Cities[c1].Destroyed){
-			DestroyCity(c1, Quaternion.AngleAxis(Singleton.MyCitiesConfig.Cities[c1].Longitude - 61, Vector3.forward) * MyCity.transform.position,true); // -61 to compensate
+			DestroyCity(c1, Quaternion.AngleAxis(Singleton.MyCitiesConfig.Cities[c1].Longitude - CitiesConfig.CHELYABINSK_LONGITUDE, Vector3.forward) * MyCity.transform.position,true); // -61 to compensate
 			Singleton.MyCitiesConfig.numDestroyed += 1;
 		}
 		if(!Singleton.MyCitiesConfig.Cities[c2].Destroyed){
-			DestroyCity(c2, Quaternion.AngleAxis(Singleton.MyCitiesConfig.Cities[c2].Longitude - 61, Vector3.forward) * MyCity.transform.position,true);
+			DestroyCity(c2, Quaternion.AngleAxis(Singleton.MyCitiesConfig.Cities[c2].Longitude - CitiesConfig.CHELYABINSK_LONGITUDE, Vector3.forward) * MyCity.transform.position,true);
 			Singleton.MyCitiesConfig.numDestroyed += 1;
 		}
 		if(Singleton.MyCitiesConfig.numDestroyed == Singleton.MyCitiesConfig.Cities.Length){
@@ -1119,7 +1119,7 @@ public class GameLogic: MonoBehaviour {
 		if( -temp_pos.x * position.y + MyCity.transform.position.y * position.x < 0)
 			value = -value;
 		
-		value += 61;
+		value += CitiesConfig.CHELYABINSK_LONGITUDE;
 		
 		// binary search
 		int lo = 0;

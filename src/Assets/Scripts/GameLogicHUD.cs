@@ -369,7 +369,7 @@ public class GameLogicHUD : MonoBehaviour
 			// Score is not drawn on the ready screen
 			ActualScore = GameLogic.Score;	// if we just set DisplayedScore to ActualScore when it is set, the lerp falls apart and displays DisplayedScore = ActualScore only
 			if(DisplayedScore < ActualScore) {
-				LerpScore = Mathf.Max(Mathf.Lerp(LerpScore, ActualScore, 2*Time.smoothDeltaTime),LerpScore+NOTIFICATION_X_SIZE*Time.smoothDeltaTime);
+				LerpScore = Mathf.Max(Mathf.Lerp(LerpScore, ActualScore, 2*Time.smoothDeltaTime),LerpScore+200f*Time.smoothDeltaTime);
 				DisplayedScore = (int)LerpScore;
 			}
 			if(DisplayedScore > ActualScore) {
