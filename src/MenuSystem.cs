@@ -1782,8 +1782,8 @@ public class MenuSystem : MonoBehaviour {
 		currRect = new Rect(
 			Screen.width*0.5f - Credits.TitleTexture.width*0.5f,
 			_currCredits_TitleYPosition,
-			(float)Credits.TitleTexture.width,
-			(float)Credits.TitleTexture.height
+			Credits.TitleTexture.width,
+			Credits.TitleTexture.height
 		);
 		GUI.DrawTexture(currRect, Credits.TitleTexture);
 		
@@ -1796,7 +1796,7 @@ public class MenuSystem : MonoBehaviour {
 			
 			for (i=0; i<Credits.EntryCategories.Length; i++) {
 				currRect = new Rect(
-					_currCredits_EntryAlign - (float)Credits.EntryOffset - Credits.EntryCategories[i].CategoryNameTexture.width,
+					_currCredits_EntryAlign - Credits.EntryOffset - Credits.EntryCategories[i].CategoryNameTexture.width,
 					next_entry + Credits.CategoryNameYOffset,
 					Credits.EntryCategories[i].CategoryNameTexture.width,
 					Credits.EntryCategories[i].CategoryNameTexture.height

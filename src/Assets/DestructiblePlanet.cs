@@ -97,8 +97,8 @@ public class DestructiblePlanet : MonoBehaviour
 				{
 					x = Mathf.Max((int)(256 + p.x*100-25), 0);
 					y = Mathf.Max((int)(256 + p.y*100-25), 0);
-					width = Mathf.Min (50, (int)512 - x);
-					height = Mathf.Min (50, (int)512 - y);
+					width = Mathf.Min (50, 512 - x);
+					height = Mathf.Min (50, 512 - y);
 					M = MyTexture.GetPixels(x, y, width, height);
 					M_idx = 0;
 					

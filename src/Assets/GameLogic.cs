@@ -507,7 +507,7 @@ public class GameLogic: MonoBehaviour {
 			}else{
 				NextClearSkyTime = Time.time + MyClearSkyDelay;
 				
-				CurrentIntensity += Mathf.Sqrt( (float) num_CurrentlyOnScreen) * Time.smoothDeltaTime * TimeWarp;
+				CurrentIntensity += Mathf.Sqrt(num_CurrentlyOnScreen) * Time.smoothDeltaTime * TimeWarp;
 				
 				if(CurrentIntensity > LastIntensityReached){ // checkpoint save for intensity high
 					LastIntensityReached = CurrentIntensity;
@@ -1115,8 +1115,7 @@ public class GameLogic: MonoBehaviour {
 		if(position.x * position.x + position.y * position.y < MyEarth.RadiusSquared * 0.9f ) return -1; // It has to hit the earth's core to qualify a city's hit
 		float value = Vector3.Angle(MyCity.transform.position, position);
 		
-		Vector3 temp_pos = MyCity.transform.position;
-		if( -temp_pos.x * position.y + MyCity.transform.position.y * position.x < 0)
+		if( -MyCity.transform.position.x * position.y + MyCity.transform.position.y * position.x < 0)
 			value = -value;
 		
 		value += CitiesConfig.CHELYABINSK_LONGITUDE;
@@ -1363,8 +1362,7 @@ public class GameLogic: MonoBehaviour {
 			LastHitTime = Time.time;
 			
 			
-			Vector3 the_position = position;
-			Vector2 new_position2 = new Vector2(the_position.x, the_position.y);
+			Vector2 new_position2 = new Vector2(position.x, position.y);
 			if(Vector2.Angle(position, MyCity.transform.position) >= Singleton.Scoring.AntipodeAngle){ 		// antipodal is rare, and gives the highest score but it can come with a combo multiplier too
 				SetScore(MyScore + (Singleton.Scoring.Antipodal * ComboMeter) );
 				nf = new RewardNotification(RewardType.Antipodal, Singleton.Scoring.Antipodal, ComboMeter, new Vector2(position.x,position.y));
