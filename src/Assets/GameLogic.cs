@@ -893,7 +893,7 @@ public class GameLogic: MonoBehaviour {
 			SwarmIndex += GeneratorLevels[i].Members.Length;
 		}
 		k = GeneratorLevels[i].Members.Length;
-		int j = UnityEngine.Random.Range(0, k-1);
+		int j = UnityEngine.Random.Range(0, k);
 		SwarmIndex += j;
 		
 		GeneratorLevels[i].Members[j].SetMode( SpawnMode.Swarm);
