@@ -447,7 +447,8 @@ public class GameLogicHUD : MonoBehaviour
 		for(i=CF_first_on;i!=CF_first_off;i=(i+1)%NOTIFICATION_POOL_SIZE) {
 			if(Time.time >= CurrentNotifications[i].ExpirationTime) {
 				CurrentNotifications[i].numBonuses = 0;
-				CF_first_on = (i+1)%NOTIFICATION_POOL_SIZE;
+				if(i == CF_first_on)
+					CF_first_on = (i+1)%NOTIFICATION_POOL_SIZE;
 			} else {
 				Color standard_color = TextColors.Standard;
 				Color score_color = TextColors.Score;
