@@ -12,7 +12,7 @@ public class Rocket : SpaceEntity
 	#endregion
 
 	#region Class Static Fields
-	static Quaternion _LastRotation = new Quaternion();
+	static Quaternion _LastRotation = Quaternion.identity;
 	static Vector2 _LastDirection = new Vector2();
 	#endregion
 	
