@@ -848,8 +848,8 @@ public class MenuSystem : MonoBehaviour {
 		Rect titleRect = new Rect(
 			Screen.width*0.5f - HowToPlay.Title.width*0.5f,
 			_currHTP_TitleYPosition,
-			MainMenu.Title.width,
-			MainMenu.Title.height
+			HowToPlay.Title.width,
+			HowToPlay.Title.height
 		);
 		GUI.DrawTexture(titleRect, HowToPlay.Title);
 		
@@ -978,10 +978,8 @@ public class MenuSystem : MonoBehaviour {
 				if (_DoneNewHSEntry && HSIndex == i) {
 					MenuFonts.Big.normal.textColor = Colors.Highlight;
 				} else {
-					MenuFonts.Big.normal.textColor = Colors.Information;
+					MenuFonts.Big.normal.textColor = Colors.Clickable;
 				}
-
-				MenuFonts.Big.normal.textColor = Colors.Clickable;
 				
 				GUI.Label(currScoreEntry, HSLNames[i], MenuFonts.Big);
 				MenuFonts.Big.normal.textColor = Colors.Information;
@@ -1021,10 +1019,8 @@ public class MenuSystem : MonoBehaviour {
 				if (_DoneNewHSEntry && HSIndex == (i-noUpdate)) {
 					MenuFonts.Regular.normal.textColor = Colors.Highlight;
 				} else {
-					MenuFonts.Regular.normal.textColor = Colors.Information;
+					MenuFonts.Regular.normal.textColor = Colors.Clickable;
 				}
-
-				MenuFonts.Regular.normal.textColor = Colors.Clickable;
 
 				GUI.Label(currScoreEntry, HSLNames[i-noUpdate], MenuFonts.Regular);
 				MenuFonts.Regular.normal.textColor = Colors.Information;
