@@ -290,7 +290,7 @@ public class AsteroidGenerator : MonoBehaviour {
       return;
     }
     RemoveFromPool(is_no_more, index);
-    if(num_Asteroids == Config.AsteroidSoftLimit - 1) {//early release logic...prevents player frustration by dumping on top of them when in a general 'lull'
+    if(CurrentMode == SpawnMode.Normal && num_Asteroids == Config.AsteroidSoftLimit - 1) {//early release logic...prevents player frustration by dumping on top of them when in a general 'lull'
       float new_time = CalculateNextGenerationTime();
       NextGenerationTime = new_time + NextGenerationTime - Config.DelayWhenLimitExceeded - Time.time;
     }
