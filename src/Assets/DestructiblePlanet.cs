@@ -154,7 +154,10 @@ public class DestructiblePlanet : MonoBehaviour
 		if(_hasChanged)
 		{
 			MyTexture.Apply();
+			Sprite old_sprite = MyRenderer.sprite;
 			MyRenderer.sprite = Sprite.Create(MyTexture, MyRenderer.sprite.rect, new Vector2(0.5f, 0.5f), 100.0f);
+			if(old_sprite.texture == MyTexture)
+				Destroy(old_sprite);
 			_hasChanged = false;
 		}
 	}
