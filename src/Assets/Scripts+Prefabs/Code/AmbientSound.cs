@@ -114,7 +114,7 @@ public class AmbientSound : MonoBehaviour {
 			
 				else if (_LevelStates[i] == AudioSourceState.FadeIn){
 					if (Time.time<_LastStateChange+Levels[i].Delay+Levels[i].FadeInTime){			//We're fading in
-						Levels[i].Source.volume = Mathf.Lerp (Levels[i].Source.volume, Levels[i].MaxVolume, Levels[i].FadeInTime*Time.deltaTime);
+						Levels[i].Source.volume = Mathf.Lerp (Levels[i].Source.volume, Levels[i].MaxVolume, Time.deltaTime/Levels[i].FadeInTime);
 					}
 					else {									//We're done fading in
 						Levels[i].Source.volume = Levels[i].MaxVolume;
@@ -159,7 +159,7 @@ public class AmbientSound : MonoBehaviour {
 				
 				else if (_LevelStates[i]  == AudioSourceState.FadeIn){
 					if (Time.time<_LastStateChange+Levels[i].StruggleDelay+Levels[i].FadeInTime){			//We're fading in
-						Levels[i].Source.volume = Mathf.Lerp (Levels[i].Source.volume, Levels[i].MaxVolume, Levels[i].FadeInTime*Time.deltaTime);
+						Levels[i].Source.volume = Mathf.Lerp (Levels[i].Source.volume, Levels[i].MaxVolume, Time.deltaTime/Levels[i].FadeInTime);
 					}
 					else {									//We're done fading in
 						Levels[i].Source.volume = Levels[i].MaxVolume;
