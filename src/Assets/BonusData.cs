@@ -113,6 +113,10 @@ public class BonusData
 			previousCount = reachedCount;
 			for (int i = 0; i < this.BonusListLength; i++)
 			{
+				if (reachable[i])
+				{
+					continue;
+				}
 				for (int j = 0; j < valueCount; j++)
 				{
 					if (this.BonusList[i].Value == values[j])
