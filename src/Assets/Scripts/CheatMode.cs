@@ -47,6 +47,10 @@ public class CheatMode : MonoBehaviour
 						this.FireCode(i);
 					}
 				}
+				else
+				{
+					CheatMode._Progress[i] = (key == CheatMode._Codes[i][0]) ? 1 : 0;
+				}
 			}
 		}
 	}
